@@ -98,6 +98,14 @@ namespace WxAliLib
         }
 
         /// <summary>
+        /// 元转分，如 "12.34" 为 "1234"
+        /// </summary>
+        protected static string ToFen(string yuan)
+        {
+            return Convert.ToInt32(Convert.ToDecimal(yuan) * 100).ToString();
+        }
+
+        /// <summary>
         /// 生成body
         /// </summary>
         /// <returns></returns>

@@ -17,6 +17,14 @@ namespace WxAliLib.Util
             // Format "N" gives 32 hex digits with no hyphens.
             return Guid.NewGuid().ToString("N");
         }
+        /// <summary>
+        /// 是否使用银商支付（生成订单号的规则随之不同）
+        /// </summary>
+        public static bool UseYinShangPay;
+        /// <summary>
+        /// 宿主程序的公共参数
+        /// </summary>
+        public static PublicParam publicParam = new PublicParam();
         //订单来源
         //订单来源现金
         public const string ChargeSource_Cash = "0";
@@ -48,5 +56,14 @@ namespace WxAliLib.Util
         public const string ChargeSource_YouCai = "101";
         //订单来源银商支付推送
         public const string ChargeSource_YinShangPush = "111";
+    }
+
+    /// <summary>
+    /// 公共参数
+    /// </summary>
+    public class PublicParam
+    {
+        //小贝停车场ID
+        public string xb_car_park_id;
     }
 }

@@ -25,7 +25,7 @@ namespace WxAliLib.Util
                 {
                     try
                     {
-                        System.Text.StringBuilder temp = new System.Text.StringBuilder();
+                        System.Text.StringBuilder temp = new System.Text.StringBuilder(100);
                         GetPrivateProfileString("park_param", "serverUrl", "读取失败", temp, 100, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rfpayparam.ini"));
                         // "读取失败" is the default passed to the read, so getting it back means the
                         // key is missing. An empty value counts the same.
@@ -106,7 +106,7 @@ namespace WxAliLib.Util
                 {
                     try
                     {
-                        System.Text.StringBuilder temp = new System.Text.StringBuilder();
+                        System.Text.StringBuilder temp = new System.Text.StringBuilder(100);
                         GetPrivateProfileString("park_param", "app_id", "读取失败", temp, 100, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rfpayparam.ini"));
                         if (temp.ToString() != "读取失败" && temp.ToString() != "")
                         {
@@ -140,7 +140,7 @@ namespace WxAliLib.Util
                 {
                     try
                     {
-                        System.Text.StringBuilder temp = new System.Text.StringBuilder();
+                        System.Text.StringBuilder temp = new System.Text.StringBuilder(100);
                         GetPrivateProfileString("park_param", "park_id", "读取失败", temp, 100, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rfpayparam.ini"));
                         if (temp.ToString() != "读取失败" && temp.ToString() != "")
                         {
