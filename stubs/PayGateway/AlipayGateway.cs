@@ -5,6 +5,7 @@
  * {"<method with _>_response": {...}, "sign": ...} with code 10000 or an error code and sub_code.
  * The reply is signed with a key the stand-in makes at start. Part of PayGateway; see Gateway.cs.
  */
+using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
@@ -16,7 +17,7 @@ namespace PayGateway
     public class AlipayGateway
     {
         private readonly Gateway gateway;
-        private readonly string platformKey = new RSACryptoServiceProvider(2048).ToXmlString(true);
+        private readonly Lazy<string> platformKey = new Lazy<string>(() => new RSACryptoServiceProvider(2048).ToXmlString(true));
 
         public AlipayGateway(Gateway gateway)
         {
@@ -104,7 +105,7 @@ namespace PayGateway
         private string Reply(string method, JObject response)
         {
             string body = response.ToString(Formatting.None);
-            return "{\"" + method.Replace('.', '_') + "_response\":" + body + ",\"sign\":\"" + RSACryption.SignSHA2(body, platformKey) + "\"}";
+            return "{\"" + method.Replace('.', '_') + "_response\":" + body + ",\"sign\":\"" + RSACryption.SignSHA2(body, platformKey.Value) + "\"}";
         }
     }
 }
