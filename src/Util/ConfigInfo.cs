@@ -63,7 +63,7 @@ namespace WxAliLib.Util
     /// </summary>
     public class PublicParam
     {
-        //小贝停车场ID
+        //停车场ID
         public string xb_car_park_id;
     }
 }
