@@ -29,9 +29,9 @@ namespace WxAliLib.WXSDK
             data.SetValue("mch_id", WxPayConfig.MCHID);
             data.SetValue("nonce_str", ConfigInfo.GetGUID());
             data.SetValue("sign", data.MakeSign(WxPayConfig.KEY));
-            string url = WxPayConfig.API_URL + path;
-            LogFileCode.WriteCustomizeLogMessage(logTypeEnum, "微信请求：" + url + "\r\n" + data.ToXml());
-            string response = global::Util.HttpPostInfo.Post(url, data.ToXml(), 0, 0, "", "text/xml;charset=utf-8");
+            string url = WxPayConfig.API_URL + path, xml = data.ToXml();
+            LogFileCode.WriteCustomizeLogMessage(logTypeEnum, "微信请求：" + url + "\r\n" + xml);
+            string response = global::Util.HttpPostInfo.Post(url, xml, 0, 0, "", "text/xml;charset=utf-8");
             LogFileCode.WriteCustomizeLogMessage(logTypeEnum, "微信应答：" + response);
             if (string.IsNullOrEmpty(response))
             {
