@@ -148,8 +148,10 @@ namespace WxAliLib
                 // Four random bytes seed Random, so clients created in the same millisecond do not
                 // share a time-based seed.
                 byte[] intBytes = new byte[4];
-                System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
-                rng.GetBytes(intBytes);
+                using (System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
+                {
+                    rng.GetBytes(intBytes);
+                }
                 if (ConfigInfo.UseYinShangPay)
                 {
                     // The prefix is msgSrcId, or 16 MD5 characters of a new GUID when it is empty.

@@ -1,6 +1,7 @@
 using WxAliLib;
 using WxAliLib.ReformerPay;
 using WxAliLib.ReformerPay.Request;
+using WxAliLib.ReformerPay.Response;
 using WxAliLib.Util;
 using Xunit;
 
@@ -32,6 +33,11 @@ public class ReformerTests
         Assert.Equal(1, paid.tradeResult);
         Assert.Equal(ConfigInfo.ChargeSource_WeChat, paid.ChargeSource);
         Assert.Equal(0, query.Query("no-such-order").tradeResult);
+
+        // A reply whose data lacks a key, read as the client reads it, gives "" for that key.
+        QueryOrderResponse partial = LitJson.JsonMapper.ToObject<QueryOrderResponse>("{\"code\":\"0000\",\"data\":{\"trade_status\":\"TRADE_SUCCESS\"}}");
+        Assert.Equal("TRADE_SUCCESS", partial.trade_status);
+        Assert.Equal("", partial.out_trade_no);
     }
 
     [Fact]

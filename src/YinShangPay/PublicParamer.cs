@@ -211,11 +211,9 @@ namespace WxAliLib.YinShangPay
                 FileClass.GetPrivateProfileString("PayQRCPInfo", "PayQRCodeTimeOut", "读取失败", temp, 100, sPathname);
                 if (!temp.ToString().Equals("读取失败") && !temp.ToString().Equals(""))
                 {
-                    // int.Parse throws on a non-numeric value such as "30s". The catch below then
-                    // logs it, and every field read after this one keeps whatever value it had
-                    // before, possibly null on a first call. Keep this read late in the sequence,
-                    // or parse it with TryParse, if the later fields must always be set.
-                    PayQRCodeTimeOut = int.Parse(temp.ToString());
+                    // A non-numeric value such as "30s" gives 0, as an absent key does, and the
+                    // fields after this one are still read.
+                    int.TryParse(temp.ToString(), out PayQRCodeTimeOut);
                 }
                 else
                 {

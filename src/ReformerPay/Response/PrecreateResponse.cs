@@ -14,7 +14,7 @@ namespace WxAliLib.ReformerPay.Response
         {
             get
             {
-                return data != null && data["qr_code"] != null ? data["qr_code"].ToString() : "";
+                return data != null && data.ContainsKey("qr_code") && data["qr_code"] != null ? data["qr_code"].ToString() : "";
             }
         }
     }

@@ -5,14 +5,14 @@ namespace WxAliLib.ReformerPay.Response
         public QueryOrderResponse() : base() { }
 
         /// <summary>
-        /// These accessors return "" rather than null when data or the stored value is null. Each
-        /// call reads data again.
+        /// These accessors return "" rather than null when data or the stored value is null, or the
+        /// key is missing. Each call reads data again.
         /// </summary>
         public string trade_no
         {
             get
             {
-                return data != null && data["trade_no"] != null ? data["trade_no"].ToString() : "";
+                return data != null && data.ContainsKey("trade_no") && data["trade_no"] != null ? data["trade_no"].ToString() : "";
             }
         }
 
@@ -20,7 +20,7 @@ namespace WxAliLib.ReformerPay.Response
         {
             get
             {
-                return data != null && data["out_trade_no"] != null ? data["out_trade_no"].ToString() : "";
+                return data != null && data.ContainsKey("out_trade_no") && data["out_trade_no"] != null ? data["out_trade_no"].ToString() : "";
             }
         }
 
@@ -28,7 +28,7 @@ namespace WxAliLib.ReformerPay.Response
         {
             get
             {
-                return data != null && data["trade_status"] != null ? data["trade_status"].ToString() : "";
+                return data != null && data.ContainsKey("trade_status") && data["trade_status"] != null ? data["trade_status"].ToString() : "";
             }
         }
     }
