@@ -115,17 +115,12 @@ namespace WxAliLib.YinShangPay
             // later ones unchanged, because there is no rollback.
             try
             {
-                DateTime dtNow = System.DateTime.Now;
-
-
                 // The INI path is fixed beside the executable. If the file is absent, every read
                 // returns the sentinel default, so the fields below fall back to their defaults
                 // rather than failing.
                 string sPathname = Application.StartupPath + @"\PayQRCParamer.ini";
 
                 StringBuilder temp = new StringBuilder();
-
-                temp = new StringBuilder();
                 // The sentinel default "读取失败" marks a missing key. The check below treats it the
                 // same as a key present but empty, so both cases produce the fallback. A real
                 // setting whose value is exactly that sentinel text is also treated as missing.
