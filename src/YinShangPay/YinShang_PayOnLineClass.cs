@@ -113,11 +113,11 @@ namespace WxAliLib.YinShangPay
                 RPC.tid = PublicParamer.tid;
                 // PayMoney is in yuan and the API takes whole fen, so "12.34" becomes "1234".
                 // Convert.ToInt32 rounds a half fen to even, so "0.125" gives "12".
-                RPC.totalAmount = (Convert.ToInt32((Convert.ToDecimal(PayMoney) * 100))).ToString();
+                RPC.totalAmount = ToFen(PayMoney);
                 RPC.walletOption = PublicParamer.PreCreate_walletOption;
                 // Expiry is the local clock plus PayQRCodeTimeOut seconds; 120 gives a time two
                 // minutes after the request.
-                RPC.expireTime = DateTime.Now.AddSeconds((double)PublicParamer.PayQRCodeTimeOut).ToString("yyyy-MM-dd HH:mm:ss");
+                RPC.expireTime = DateTime.Now.AddSeconds(PublicParamer.PayQRCodeTimeOut).ToString("yyyy-MM-dd HH:mm:ss");
                 RPC.counterNo = stationNo;
 
                 Goods rGoods = new Goods();
@@ -208,22 +208,22 @@ namespace WxAliLib.YinShangPay
                 // unsuccessful without reversing.
                 if (!string.IsNullOrEmpty(payResult))
                 {
-                    ResponseScanPay responseStr = global::Util.JSONConvert.Newtonsoft_JsonDeserialize<ResponseScanPay>(payResult);
-                    if (responseStr != null)
+                    ResponseScanPay responseScanPay = global::Util.JSONConvert.Newtonsoft_JsonDeserialize<ResponseScanPay>(payResult);
+                    if (responseScanPay != null)
                     {
-                        if (responseStr.errCode == "00")
+                        if (responseScanPay.errCode == "00")
                         {
                             payRet.IsSuccess = true;
 
                             // ChargeSource is set only when the wallet name contains one of these
                             // two markers; otherwise it keeps its default.
-                            if (!string.IsNullOrEmpty(responseStr.thirdPartyName))
+                            if (!string.IsNullOrEmpty(responseScanPay.thirdPartyName))
                             {
-                                if (responseStr.thirdPartyName.Contains("支付宝"))
+                                if (responseScanPay.thirdPartyName.Contains("支付宝"))
                                 {
                                     payRet.ChargeSource = Util.ConfigInfo.ChargeSource_AliPayPush;
                                 }
-                                else if (responseStr.thirdPartyName.Contains("微信"))
+                                else if (responseScanPay.thirdPartyName.Contains("微信"))
                                 {
                                     payRet.ChargeSource = Util.ConfigInfo.ChargeSource_WeChatPush;
                                 }
@@ -232,8 +232,8 @@ namespace WxAliLib.YinShangPay
                         }
                         // Message and orderId are copied even when errCode is not "00".
                         // platformTradeNo is kept on the instance for QueryPush.
-                        payRet.Message = responseStr.errInfo;
-                        payRet.platformTradeNo = platformTradeNo = responseStr.orderId;
+                        payRet.Message = responseScanPay.errInfo;
+                        payRet.platformTradeNo = platformTradeNo = responseScanPay.orderId;
                     }
                 }
                 else//网络异常，冲正
@@ -241,15 +241,15 @@ namespace WxAliLib.YinShangPay
                     LogFileCode.WriteCustomizeLogMessage(logTypeEnum, "++++_+_+_+_+_+_+_+_条码支付网络异常,准备冲正,商户订单号：" + TradeNo);
                     try
                     {
-                        string stayCorrectStr = "";
+                        string reverseResult = "";
                         // The do-while always makes at least one attempt. It retries every second
                         // until a reply is non-empty or 60 s have passed since tStart. The reply
                         // content is never checked, only that it is non-empty.
                         do
                         {
-                            stayCorrectStr = PayScanClass.Reverse(TradeNo, decimal.Parse(PayMoney));
+                            reverseResult = PayScanClass.Reverse(TradeNo, decimal.Parse(PayMoney));
                             System.Threading.Thread.Sleep(1000);
-                        } while (string.IsNullOrEmpty(stayCorrectStr) && (DateTime.Now - tStart).TotalSeconds < 60);
+                        } while (string.IsNullOrEmpty(reverseResult) && (DateTime.Now - tStart).TotalSeconds < 60);
                     }
                     catch (Exception e)
                     {
