@@ -567,8 +567,8 @@ namespace WxAliLib.YinShangPay
                 // Local time, 14 digits from year through seconds.
                 string Timestamp = System.DateTime.Now.ToString("yyyyMMddHHmmss");
                 string nonce = ACS_Parking.Commons.ConfigInfo.GetGUID();
-                string bdyStr = global::Util.SHAEncryptUtil.SHA256Encrypt(bodyStr);
-                string Signature = global::Util.SHAEncryptUtil.HmacSHA256(PublicParamer.AppId + Timestamp + nonce + bdyStr, PublicParamer.AppKey);
+                string bodySignature = global::Util.SHAEncryptUtil.SHA256Encrypt(bodyStr);
+                string Signature = global::Util.SHAEncryptUtil.HmacSHA256(PublicParamer.AppId + Timestamp + nonce + bodySignature, PublicParamer.AppKey);
                 Authorization = string.Format("Authorization: OPEN-BODY-SIG AppId=\"{0}\",Timestamp=\"{1}\",Nonce=\"{2}\",Signature=\"{3}\"", PublicParamer.AppId, Timestamp, nonce, Signature);
             }
             catch (Exception e)
